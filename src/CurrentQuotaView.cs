@@ -1,0 +1,10 @@
+using TMPro;
+using UnityEngine;
+using Zenject;
+
+/// <summary>
+/// Holds no behaviour.
+/// </summary>
+public class CurrentQuotaView : MonoBehaviour
+{
+}

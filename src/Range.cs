@@ -1,0 +1,21 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class Range
+{
+    [SerializeField] private int _min;
+    [SerializeField] private int _max;
+
+    public int Min => _min;
+    public int Max => _max;
+
+    /// <summary>
+    /// Raises max to min when they are reversed. Nothing in the shown code calls this method.
+    /// </summary>
+    private void Validate()
+    {
+        if (_min > _max)
+            _max = _min;
+    }
+}
