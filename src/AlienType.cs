@@ -1,0 +1,8 @@
+/// <summary>
+/// Kinds of wave enemies.
+/// </summary>
+public enum AlienType
+{
+    Fleeing,
+    Flying
+}

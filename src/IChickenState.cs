@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a state of the mutated chicken's state machine.
+/// </summary>
+public interface IChickenState : IState
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a state of the ground enemy's state machine.
+/// </summary>
+public interface IFleeingAlienState : IState
+{
+}
