@@ -90,11 +90,11 @@ public class MutatedChicken : ChickenBase
         {
             if (!other.gameObject.TryGetComponent(out AlienBase alien)) 
                 return;
-            if(alien.Type != AlienType.Feral) 
+            if(alien.Type != AlienType.Fleeing) 
                 return;
             
             // The chase state is entered on every qualifying entry, even when aliens are already
-            // listed; only Feral aliens on the "Enemies" layer count.
+            // listed; only Fleeing aliens on the "Enemies" layer count.
             _stateMachine.SetState<ChaseFleeingAlienState>();
             _aliens.Add(alien);
             // Death and trigger exit both route to RemoveAlien, so an alien that dies inside the
@@ -110,7 +110,7 @@ public class MutatedChicken : ChickenBase
         {
             if (!other.gameObject.TryGetComponent(out AlienBase alien)) 
                 return;
-            if(alien.Type != AlienType.Feral) 
+            if(alien.Type != AlienType.Fleeing) 
                 return;
             
             RemoveAlien(alien);
