@@ -7,6 +7,7 @@ namespace DG.Tweening
     public static class DOTween
     {
         static List<Tween> _active = new();
+        static DOTween() => EngineHost.Resetting += () => _active.Clear();
         public static Sequence Sequence() => Run(new Sequence());
 
         internal static T Run<T>(T t) where T : Tween

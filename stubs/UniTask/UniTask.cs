@@ -104,6 +104,7 @@ namespace Cysharp.Threading.Tasks
     static class Loop
     {
         static List<Func<bool>> _items = new();
+        static Loop() => EngineHost.Resetting += () => _items.Clear();
         public static void Add(Func<bool> item)
         {
             EngineHost.Ticked -= Tick;

@@ -23,6 +23,7 @@ namespace UnityEngine
         internal static string sceneName = "";
 
         public static event Action Ticked;
+        internal static event Action Resetting;
         public static bool QuitRequested { get; set; }
         public static IReadOnlyList<GameObject> SceneObjects => objects.ToArray();
 
@@ -141,6 +142,7 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            Resetting?.Invoke();
             scenes.Clear();
             objects.Clear();
             coroutines.Clear();

@@ -41,10 +41,11 @@ namespace Zenject
     public class SceneContext : MonoBehaviour
     {
         public List<MonoInstaller> Installers = new();
+        public DiContainer Container { get; private set; }
 
         private void Awake()
         {
-            var container = new DiContainer();
+            var container = Container = new DiContainer();
             foreach (var i in Installers) { i._container = container; i.InstallBindings(); }
             container.InjectOnce(EngineHost.SceneObjects.ToList()
                 .SelectMany(go => go.GetComponents<MonoBehaviour>()).Where(c => c is not SceneContext));
