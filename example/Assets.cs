@@ -32,7 +32,7 @@ public static partial class Scenes
 
         var q1 = ScriptableObject.CreateInstance<Quota>();
         Element(q1.Main, Expect(CultureType.Carrot, 3), 2, 1, corn);
-        Element(q1.Sub1, Expect(CultureType.Tomato, 2), 1, 1, chicken);
+        Element(q1.Sub1, Expect(CultureType.Tomato, 2), 1, 1);
         var q2 = ScriptableObject.CreateInstance<Quota>();
         Element(q2.Main, Expect(CultureType.Carrot, 4, CultureType.Corn, 2), 3, 2);
         Element(q2.Sub1, Expect(CultureType.Tomato, 3), 1, 2, chicken);
@@ -112,7 +112,7 @@ public static partial class Scenes
         Add<MeshRenderer>(splash).material = Mat("Splash");
 
         var broken = Prefab("AlienBroken");
-        var pieces = Enumerable.Range(1, 4).Select(i => (object)Add<Rigidbody>(Go("Piece" + i, broken, P(0, i * 0.4f, 0)))).ToArray();
+        var pieces = Enumerable.Range(1, 4).Select(i => (object)Add<Rigidbody>(Go("Piece" + i, broken, P(i % 2 * 0.8f - 0.4f, i * 0.4f, i / 3 * 0.8f - 0.4f)), "mass", 50f)).ToArray();
         Add<AlienBroken>(broken, "_rigidbodies", pieces, "_audioSource", Add<AudioSource>(broken), "_boomSound", Clip("_boomSound"));
 
         var projectile = Prefab("Projectile");
