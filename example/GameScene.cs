@@ -14,6 +14,7 @@ public static partial class Scenes
     static void BuildGame()
     {
         Box(Go("Ground"), P(100, 1, 100), P(0, -0.5f, 0));
+        EngineHost.SetNavMeshArea(3, "Garden", new Bounds(P(0, 0, 5), P(14, 0, 8)));
         var safePoint = Go("SafePoint", null, P(0, 1, 0));
         var input = Add<InputController>(Go("InputController"), "_xSensitivity", 1f, "_ySensitivity", 1f);
         var audio = AudioServiceObject();
@@ -160,7 +161,7 @@ public static partial class Scenes
         fadeGroup.alpha = 0;
         var timeFade = Add<TimeFadeService>(fade, "_canvasGroup", fadeGroup, "_text", Text("_text", fade));
         var startFader = Go("StartFader", hud);
-        Add<CanvasGroup>(startFader).alpha = 1;
+        Add<CanvasGroup>(startFader).alpha = 0;
         Add<StartFader>(startFader, "_canvasGroup", startFader);
 
         var ctx = Go("SceneContext");

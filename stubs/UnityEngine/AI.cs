@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AI: a NavMeshAgent that moves in a straight line, NavMesh queries that accept any point.
+// Stand-in for UnityEngine.AI: a NavMeshAgent that moves in a straight line, NavMesh queries on a navmesh that is the ground plane y = 0 (areas set by the host).
 namespace UnityEngine.AI
 {
     public struct NavMeshHit
@@ -18,13 +18,33 @@ namespace UnityEngine.AI
     {
         public const int AllAreas = -1;
 
+        /// <summary>The nearest point of the plane in the mask's areas: all of it is Walkable (area 0)
+        /// but for the host's areas (EngineHost.SetNavMeshArea).</summary>
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, hit = true };
-            return true;
+            var p = new Vector3(sourcePosition.x, 0, sourcePosition.z);
+            var best = p;
+            bool found = (areaMask & 1) != 0;
+            if (!found)
+                foreach (var (i, (_, b)) in EngineHost.navAreas)
+                {
+                    var q = new Vector3(Mathf.Clamp(p.x, b.min.x, b.max.x), 0, Mathf.Clamp(p.z, b.min.z, b.max.z));
+                    if ((areaMask & 1 << i) != 0 && (!found || (q - p).sqrMagnitude < (best - p).sqrMagnitude))
+                    {
+                        best = q;
+                        found = true;
+                    }
+                }
+            float d = Vector3.Distance(sourcePosition, best);
+            hit = new NavMeshHit { position = best, distance = d, hit = found && d <= maxDistance };
+            return hit.hit;
         }
 
-        public static int GetAreaFromName(string areaName) => areaName switch { "Walkable" => 0, "Not Walkable" => 1, "Jump" => 2, _ => -1 };
+        public static int GetAreaFromName(string areaName)
+        {
+            foreach (var (i, (n, _)) in EngineHost.navAreas) if (n == areaName) return i;
+            return areaName switch { "Walkable" => 0, "Not Walkable" => 1, "Jump" => 2, _ => -1 };
+        }
     }
 
     public class NavMeshAgent : Behaviour

@@ -32,6 +32,11 @@ namespace UnityEngine
         public static void RegisterScene(int buildIndex, string name, Action build) => scenes[buildIndex] = (name, build);
         public static void SetLayer(int index, string name) => layers[index] = name;
 
+        internal static readonly Dictionary<int, (string name, Bounds region)> navAreas = new();
+
+        /// <summary>A navmesh area (beyond Walkable, Not Walkable, Jump) over the ground within region's x and z.</summary>
+        public static void SetNavMeshArea(int index, string name, Bounds region) => navAreas[index] = (name, region);
+
         public static GameObject CreatePrefab(string name)
         {
             var go = new GameObject(name);
@@ -163,6 +168,7 @@ namespace UnityEngine
             Cursor.visible = true;
             Cursor.lockState = CursorLockMode.None;
             Random.InitState(0);
+            navAreas.Clear();
             layers.Clear();
             foreach (var (i, n) in new[] { (0, "Default"), (1, "TransparentFX"), (2, "Ignore Raycast"), (4, "Water"), (5, "UI") }) layers[i] = n;
         }

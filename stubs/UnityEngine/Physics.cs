@@ -263,7 +263,9 @@ namespace UnityEngine
             float dt = Time.deltaTime;
             foreach (var rb in EngineHost.Live<Rigidbody>()) if (!rb.destroyed) rb.Tick(dt);
             foreach (var ag in EngineHost.Live<AI.NavMeshAgent>()) if (ag.isActiveAndEnabled) ag.Tick(dt);
-            var bs = Colliders().ConvertAll(c => { c.Shape(out var ctr, out var h, out var r); return new Body { c = c, ctr = ctr, half = h, r = r }; });
+            // The engine's physics step comes after Start, so an object made this frame joins at the next one.
+            var bs = Colliders().FindAll(c => !c.gameObject.comps.Exists(x => x is MonoBehaviour b && b.awoken && !b.started && b.en))
+                .ConvertAll(c => { c.Shape(out var ctr, out var h, out var r); return new Body { c = c, ctr = ctr, half = h, r = r }; });
             var now = new HashSet<long>();
             for (int i = 0; i < bs.Count; i++)
                 for (int j = i + 1; j < bs.Count; j++)
