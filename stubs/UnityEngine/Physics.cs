@@ -121,27 +121,21 @@ namespace UnityEngine
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
-            if (isKinematic) return;
-            linearVelocity += mode switch
-            {
-                ForceMode.Force => force / mass * Time.fixedDeltaTime,
-                ForceMode.Acceleration => force * Time.fixedDeltaTime,
-                ForceMode.Impulse => force / mass,
-                _ => force
-            };
+            if (!isKinematic) linearVelocity += Change(force, mode);
         }
 
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
-            if (isKinematic) return;
-            angularVelocity += mode switch
-            {
-                ForceMode.Force => torque / mass * Time.fixedDeltaTime,
-                ForceMode.Acceleration => torque * Time.fixedDeltaTime,
-                ForceMode.Impulse => torque / mass,
-                _ => torque
-            };
+            if (!isKinematic) angularVelocity += Change(torque, mode);
         }
+
+        Vector3 Change(Vector3 v, ForceMode mode) => mode switch
+        {
+            ForceMode.Force => v / mass * Time.fixedDeltaTime,
+            ForceMode.Acceleration => v * Time.fixedDeltaTime,
+            ForceMode.Impulse => v / mass,
+            _ => v
+        };
 
         public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
         {
