@@ -65,18 +65,27 @@ public class NightTests
         Assert.Contains("Ufo2 (12, 0, 18) audio SpawnSound", Play.Run("wait 1.5", "show"));
         Assert.Equal(2, Aliens.Aliens.Count);
 
+        // From these points the walk back to the UFO ends a few millionths short of it.
+        var nearlyThere = new Dictionary<float, Vector3> { [-12] = new(-4.442438f, 0, 5.309948f), [12] = new(1.669826f, 0, 5.108179f) };
+        var sent = new HashSet<AlienBase>();
         var last = new Dictionary<AlienBase, Vector3>();
         bool dug = false;
         string log = "";
         for (int i = 0; i < 400 && Aliens.WaveActive; i++)
         {
             foreach (var a in Aliens.Aliens)
+            {
                 last[a] = a.transform.position;
+                var to = a.GetComponent<NavMeshAgent>().destination;
+                if (to.z == 18 && sent.Add(a))
+                    a.transform.position = nearlyThere[to.x];
+            }
             dug |= Aliens.Aliens.Any(a => a.GetComponent<Animator>().LastTrigger == "Digging")
                 && All<Culture>().Any(c => c.GetComponent<Animator>().LastTrigger == "StartHitting");
             log += Play.Run("wait 0.1");
         }
         Assert.True(dug);
+        Assert.Equal(2, sent.Count);
         Assert.Contains("Carrot destroyed", log);
         Assert.Contains("Night over", log);
         Assert.Single(new[] { "Bed2", "Bed3" }, b => Play.Get<Bed>(b).CurrentState is RawBedState);

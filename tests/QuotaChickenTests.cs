@@ -107,6 +107,14 @@ public class QuotaChickenTests
             return Play.Resolve<DayCycleService>().IsDay;
         }, 40));
         Assert.Superset(new HashSet<string> { "kill", "AttackFist FistAttackSound", "AttackBeak BeackAttackSound", "AttackJump JumpAttackSound", "then Walk" }, seen);
+
+        // By day again, a walk that ends a few millionths short of its point still arrives: it pecks there and walks on.
+        Assert.True(Until(() => animator.LastTrigger == "Walk", 4));
+        var point = agent.destination;
+        chicken.transform.position = point + new Vector3(3e-6f, 0, 0);
+        Assert.True(Until(() => animator.LastTrigger == "Peck", 0.1f));
+        Assert.True(Until(() => animator.LastTrigger == "Walk", 2.1f));
+        Assert.True(Vector3.Distance(point, agent.destination) > 0.1f);
     }
 
     [Theory]

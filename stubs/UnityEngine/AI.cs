@@ -57,6 +57,9 @@ namespace UnityEngine.AI
         [System.NonSerialized] Vector3 _destination;
         [System.NonSerialized] bool _hasPath, _stopped;
         [System.NonSerialized] Vector3 _velocity;
+        /// <summary>Where the transform stood when the agent reached its destination: there it reports
+        /// remainingDistance 0, as the engine does, whatever float residue the transform keeps.</summary>
+        [System.NonSerialized] Vector3? _arrivedAt;
 
         public Vector3 destination { get => _destination; set => SetDestination(value); }
         public bool hasPath => _hasPath;
@@ -66,7 +69,7 @@ namespace UnityEngine.AI
         public OffMeshLinkData currentOffMeshLinkData => default;
         public bool isStopped { get => _stopped; set { _stopped = value; if (value) _velocity = Vector3.zero; } }
         public Vector3 velocity { get => _velocity; set => _velocity = value; }
-        public float remainingDistance => _hasPath ? Vector3.Distance(transform.position, _destination) : 0f;
+        public float remainingDistance => _hasPath && _arrivedAt != transform.position ? Vector3.Distance(transform.position, _destination) : 0f;
 
         public bool SetDestination(Vector3 target)
         {
@@ -77,6 +80,7 @@ namespace UnityEngine.AI
             }
             _destination = target;
             _hasPath = true;
+            _arrivedAt = null;
             return true;
         }
 
@@ -101,10 +105,12 @@ namespace UnityEngine.AI
             var pos = transform.position;
             var d = _destination - pos;
             float dist = d.magnitude;
+            if (dist < 1e-5f) _arrivedAt = pos;
             if (dist <= stoppingDistance || dist < 1e-5f) { _velocity = Vector3.zero; return; }
             var dir = d / dist;
             float step = speed * dt;
             transform.position = step >= dist ? _destination : pos + dir * step;
+            if (step >= dist) _arrivedAt = transform.position;
             _velocity = dir * speed;
             var flat = new Vector3(dir.x, 0, dir.z);
             if (updateRotation && flat.sqrMagnitude > 1e-8f) transform.rotation = Quaternion.LookRotation(flat);
