@@ -1,4 +1,4 @@
-// Stand-in for UniTask (Cysharp.Threading.Tasks): single-threaded tasks resumed inline or on EngineHost.Ticked.
+// Stand-in for UniTask (Cysharp.Threading.Tasks): single-threaded tasks resumed inline or on EngineHost.Ticked, and the destroy token.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -164,5 +164,12 @@ namespace Cysharp.Threading.Tasks
         }
         public void AwaitUnsafeOnCompleted<TA, TSM>(ref TA awaiter, ref TSM sm) where TA : ICriticalNotifyCompletion where TSM : IAsyncStateMachine
             => AwaitOnCompleted(ref awaiter, ref sm);
+    }
+
+    public static class UniTaskCancellationExtensions
+    {
+        /// <summary>Cancelled when the component, or its object, is destroyed.</summary>
+        public static CancellationToken GetCancellationTokenOnDestroy(this Component component) =>
+            component.destroyed ? new CancellationToken(true) : (component.destroySource ??= new CancellationTokenSource()).Token;
     }
 }

@@ -240,7 +240,7 @@ namespace UnityEngine
                     foreach (var g in all)
                     {
                         g.destroyed = true;
-                        foreach (var c in g.comps) c.destroyed = true;
+                        foreach (var c in g.comps) c.MarkDestroyed();
                     }
                     RemoveTree(go);
                     go.transform.parentT?.kids.Remove(go.transform);
@@ -255,7 +255,7 @@ namespace UnityEngine
                         if (b1.enabledSent) { b1.enabledSent = false; Msg.Call(b1, "OnDisable"); }
                         if (b1.awoken) Msg.Call(b1, "OnDestroy");
                     }
-                    c.destroyed = true;
+                    c.MarkDestroyed();
                     c.gameObject.comps.Remove(c);
                     dirty = true;
                     break;

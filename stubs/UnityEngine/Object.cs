@@ -12,6 +12,7 @@ namespace UnityEngine
         static int _next;
         internal readonly int id = ++_next;
         internal bool destroyed;
+        internal System.Threading.CancellationTokenSource destroySource;
         string _name = "";
 
         public string name
@@ -28,6 +29,13 @@ namespace UnityEngine
         public static bool operator ==(Object a, Object b) => Dead(a) || Dead(b) ? Dead(a) && Dead(b) : ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => !Dead(o);
+
+        /// <summary>Marks the object destroyed and cancels its destroy token (UniTask's GetCancellationTokenOnDestroy).</summary>
+        internal void MarkDestroyed()
+        {
+            destroyed = true;
+            destroySource?.Cancel();
+        }
 
         public static T Instantiate<T>(T original) where T : Object => Clone(original, null, false, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Clone(original, parent, false, null, null);
