@@ -97,8 +97,8 @@ public class MutatedChicken : ChickenBase
             // listed; only Fleeing aliens on the "Enemies" layer count.
             _stateMachine.SetState<ChaseFleeingAlienState>();
             _aliens.Add(alien);
-            // Death and trigger exit both route to RemoveAlien, so an alien that dies inside the
-            // trigger is dropped and the handler unhooked here only in OnDestroy.
+            // Death and trigger exit both route to RemoveAlien, which drops the alien and unhooks
+            // this handler, so an alien that leaves and later dies elsewhere is not heard of again.
             alien.Death += RemoveAlien;
             AlienDetected?.Invoke();
         }
@@ -128,6 +128,7 @@ public class MutatedChicken : ChickenBase
     
     private void RemoveAlien(AlienBase alienBase)
     {
+        alienBase.Death -= RemoveAlien;
         _aliens.Remove(alienBase);
         AlienLost?.Invoke();
         

@@ -189,9 +189,16 @@ public class QuotaChickenTests
         Assert.Equal(blowsToKill, blows);
         Assert.Equal(left, chicken.Aliens.Count);
 
+        int lost = 0;
+        chicken.AlienLost += () => lost++;
         foreach (var alien in aliens.Where(a => a != null))
             alien.GetComponent<NavMeshAgent>().Warp(new Vector3(30, 0, -10));
         Assert.True(Until(() => chicken.Aliens.Count == 0, 0.1f));
+        // Aliens that have left the trigger die elsewhere without the chicken hearing of it.
+        foreach (var alien in aliens.Where(a => a != null))
+            alien.TakeDamage(100, alien.transform.position);
+        EngineHost.Step();
+        Assert.Equal(left, lost);
         Assert.True(Until(() => animator.LastTrigger == "Peck", 10));
     }
 }
