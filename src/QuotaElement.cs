@@ -51,7 +51,7 @@ public class QuotaElement
 
     /// <summary>
     /// Returns how much was accepted. Example: expected 10, already 8, deliver 5: stored 13,
-    /// residue 3, returns 2. Excess is still stored.
+    /// residue 3, returns 2. Excess is still stored; a part already over its amount accepts 0.
     /// </summary>
     public int Fill(CultureType culture, int value)
     {
@@ -64,7 +64,7 @@ public class QuotaElement
 
         // A culture not in Expected was refused above, so Find always matches here.
         if (_cultures[culture] > Expected.Find(x => x.Key == culture).Value)
-            residue = _cultures[culture] - Expected.Find(x => x.Key == culture).Value;
+            residue = Math.Min(value, _cultures[culture] - Expected.Find(x => x.Key == culture).Value);
 
         Added?.Invoke(culture, _cultures[culture]);
         DetermineReached();

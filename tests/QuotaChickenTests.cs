@@ -121,6 +121,7 @@ public class QuotaChickenTests
     [InlineData(CultureType.Carrot, 2, 5, 1, true)]
     [InlineData(CultureType.Carrot, 3, 4, 0, true)]
     [InlineData(CultureType.Tomato, 0, 2, 0, false)]
+    [InlineData(CultureType.Carrot, 4, 2, 0, true)]
     public void FillAcceptsWhatThePartStillNeeds(CultureType culture, int before, int delivered, int accepted, bool reached)
     {
         Play.Game();
