@@ -94,14 +94,17 @@ public class ToolsRadialMenuElement : MonoBehaviour
         {
             case ToolType.Mutagen:
                 // Tomato and garnet grenades show per-type counts. Other tools clear the count
-                // text, and _count is allowed to be null.
-                _count.text = _playerMutagens.Count.ToString();
+                // text. _count is allowed to be null in every case.
+                if (_count != null)
+                    _count.text = _playerMutagens.Count.ToString();
                 break;
             case ToolType.TomatoGrenade:
-                _count.text = _playerGrenades.Count(_tools[_currentTool]).ToString();
+                if (_count != null)
+                    _count.text = _playerGrenades.Count(_tools[_currentTool]).ToString();
                 break;
             case ToolType.GarnetGrenade:
-                _count.text = _playerGrenades.Count(_tools[_currentTool]).ToString();
+                if (_count != null)
+                    _count.text = _playerGrenades.Count(_tools[_currentTool]).ToString();
                 break;
             default:
                 if (_count != null)
@@ -236,12 +239,14 @@ public class ToolsRadialMenuElement : MonoBehaviour
         if (_tools.Count == 0)
             return;
 
-        // Mutagen and tomato grenades are not applied when their count is zero. Garnet grenades
-        // are not checked here.
+        // Mutagen, tomato and garnet grenades are not applied when their count is zero.
         if (_tools[_currentTool] == ToolType.Mutagen && _playerMutagens.Count == 0)
             return;
 
         if (_tools[_currentTool] == ToolType.TomatoGrenade && _playerGrenades.Count(ToolType.TomatoGrenade) == 0)
+            return;
+
+        if (_tools[_currentTool] == ToolType.GarnetGrenade && _playerGrenades.Count(ToolType.GarnetGrenade) == 0)
             return;
 
         // Picking the tool already held puts it away, so selecting it works as a toggle.

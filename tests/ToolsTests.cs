@@ -102,6 +102,18 @@ public class ToolsTests
         Assert.False(Play.Find("CrosshairImage").activeSelf);
     }
 
+    [Fact]
+    public void ASliceWithoutACountLabelShowsItsConsumable()
+    {
+        Play.Game();
+        typeof(ToolsRadialMenuElement).GetField("_count", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(Play.Get<ToolsRadialMenuElement>("Mutagens"), null);
+        Play.Resolve<PlayerTools>().Add(ToolType.Mutagen);
+
+        Assert.DoesNotContain("Exception", Play.Run("key Q down", "mouse 960 380", "wait 0.1"));
+        Assert.True(Play.Find("Mutagens/ToolImage").activeSelf);
+    }
+
     /// <summary>The menu sits at (960, 540) with a dead zone of 50 px; angle 0 points up and
     /// grows anticlockwise, four slices of 90°.</summary>
     [Theory]
