@@ -1,4 +1,5 @@
 using System;
+using Cysharp.Threading.Tasks;
 using R3;
 using UnityEngine;
 
@@ -18,8 +19,8 @@ public class DiggingBedFleeingAlienState : IFleeingAlienState
         _animator = animator;
         _alienTransform = alienTransform;
         // Turning off bed attacks ends digging through Performed, from whatever state the enemy is
-        // in.
-        _bedService.CanAttackBeds.Subscribe(OnCanAttackChanged);
+        // in, for as long as the enemy exists.
+        _bedService.CanAttackBeds.Subscribe(OnCanAttackChanged).RegisterTo(alienTransform.GetCancellationTokenOnDestroy());
     }
 
     public void SetBed(Bed bed)
@@ -34,6 +35,12 @@ public class DiggingBedFleeingAlienState : IFleeingAlienState
             plantedBedState.Culture.StopHitting();
         }
     }
+
+    /// <summary>
+    /// Leaving the bed, also when attacks are turned off, releases a crop that is still planted.
+    /// </summary>
+    public void Exit() => StopHitting();
+
     /// <summary>
     /// If the enemy stands on the bed's centre there is no direction to face, so digging starts at
     /// once. In that case StartHitting is not called.

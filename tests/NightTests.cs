@@ -136,6 +136,29 @@ public class NightTests
         Assert.Empty(All<AlienBroken>());
     }
 
+    [Fact]
+    public void SwitchingAttacksOffReleasesTheCropBeingDugAndLeavesAKilledAlienAlone()
+    {
+        Play.Game();
+        Plant(2);
+        Play.Run("aim RockingChair", "press E");
+        bool Digging(AlienBase a) => a.GetComponent<Animator>().LastTrigger == "Digging";
+        for (int i = 0; i < 300 && !Aliens.Aliens.Any(Digging); i++)
+            Play.Run("wait 0.1");
+        var killed = Aliens.Aliens.First(Digging);
+        var audio = killed.GetComponent<AudioSource>();
+        killed.TakeDamage(100, killed.transform.position);
+        for (int i = 0; i < 300 && !Aliens.Aliens.Any(a => a != killed && Digging(a)); i++)
+            Play.Run("wait 0.1");
+
+        var cultures = All<Culture>().ToList();
+        var dug = cultures.Single(c => c.GetComponent<Animator>().LastTrigger == "StartHitting");
+        cultures.Single(c => c != dug).Hit(100);
+        Assert.False(Play.Resolve<BedService>().CanAttackBeds.CurrentValue);
+        Assert.Equal("StopHitting", dug.GetComponent<Animator>().LastTrigger);
+        Assert.Equal("DigingSound", audio.clip.name);
+    }
+
     [Theory]
     [InlineData(1, 2, 2, 0)]
     [InlineData(2, 2, 4, 0)]
