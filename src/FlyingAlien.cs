@@ -1,4 +1,5 @@
 using System;
+using Cysharp.Threading.Tasks;
 using R3;
 using UnityEngine;
 using UnityEngine.AI;
@@ -85,8 +86,8 @@ public class FlyingAlien : Alien<IFlyingAlienState>
             new ChasePlayerFlyingAlienState(_navMeshAgent, _minShootDistance)
         );
         // Subscribed after the states exist, because FlyToSpawn switches state straight away if
-        // the current value is already false.
-        _bedService.CanAttackBeds.Subscribe(FlyToSpawn);
+        // the current value is already false; released when the enemy is destroyed.
+        _bedService.CanAttackBeds.Subscribe(FlyToSpawn).RegisterTo(this.GetCancellationTokenOnDestroy());
     }
 
     protected override void Subscribe()

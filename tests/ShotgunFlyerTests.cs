@@ -101,6 +101,14 @@ public class ShotgunFlyerTests
         Assert.Equal("Fly", flyer.GetComponent<Animator>().LastTrigger);
     }
 
+    [Fact]
+    public void AKilledFlyerTakesNoPartInTheRetreat()
+    {
+        var (flyer, _) = DayFiveFlyer();
+        flyer.GetComponent<AlienBase>().TakeDamage(100, flyer.transform.position);
+        Until(() => !Play.Resolve<BedService>().CanAttackBeds.CurrentValue, 40);
+    }
+
     /// <summary>Day 1 with Bed2 planted: the wave's first alien, aimed at within the distance (walking up to it).</summary>
     static GameObject Alien(float metres, string key = "")
     {
