@@ -98,11 +98,12 @@ public class Shotgun : Weapon
     private Vector3 GetCircularSpreadDirection(Vector3 forward, float maxAngle)
     {
         // The point inside the unit circle is scaled to degrees, so the offsets are spread within
-        // a disc of radius maxAngle. The pitch axis is world right, not the weapon's local right.
+        // a disc of radius maxAngle. The pitch axis is the weapon's local right, so the pellets
+        // spread up and down whichever way it faces.
         Vector2 randomCircle = Random.insideUnitCircle * maxAngle;
 
         Quaternion yaw = Quaternion.AngleAxis(randomCircle.x, Vector3.up);
-        Quaternion pitch = Quaternion.AngleAxis(randomCircle.y, Vector3.right);
+        Quaternion pitch = Quaternion.AngleAxis(randomCircle.y, transform.right);
 
         return yaw * pitch * forward;
     }

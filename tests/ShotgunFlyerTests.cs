@@ -171,6 +171,20 @@ public class ShotgunFlyerTests
         Assert.Equal(hits.Sum(d => 12 * Mathf.Pow(Mathf.Clamp01(1 - d / 15), 2)), 50 - Health(alien), 0.05);
     }
 
+    [Fact]
+    public void PelletsSpreadUpAndDownWhenFiringAlongTheWorldX()
+    {
+        Play.Game();
+        var alien = Play.Resolve<FleeingAlien.Factory>().Create();
+        alien.SetSpawnPoint(new GameObject("Spawn").transform);
+        alien.GetComponent<NavMeshAgent>().Warp(new Vector3(2.5f, 0, 0));
+        alien.GetComponent<NavMeshAgent>().speed = 0;
+        Play.Run("key Q down", "mouse 800 539", "wait 0.1", "key Q up", "wait 0.1", "aim FleeingAlien(Clone)/MeshRenderer");
+        Assert.True(Cam.forward.x > 0.9f);
+        var heights = Shoot().Select(h => h.point.y).ToArray();
+        Assert.True(heights.Max() - heights.Min() > 0.1f);
+    }
+
     [Theory]
     [InlineData("", 60, 10)]
     [InlineData("Mouse1", 40, 7)]
