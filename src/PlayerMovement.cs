@@ -1,4 +1,5 @@
 using Unity.Cinemachine;
+using Cysharp.Threading.Tasks;
 using R3;
 using UnityEngine;
 using Zenject;
@@ -26,6 +27,7 @@ public class PlayerMovement : MonoBehaviour
     private float _currentXSensitivity;
     private float _currentYSensitivity;
     private InputController _inputController;
+    private PlayerReturner _returner;
     private float _currentSpeed;
     private Vector3 _velocity;
 
@@ -36,16 +38,22 @@ public class PlayerMovement : MonoBehaviour
     private void Init(InputController inputController, PlayerReturner returner)
     {
         _inputController = inputController;
+        _returner = returner;
         returner.ReturnOnSafe += ReturnOnSafe;
         // Look input is disabled while the radial menu is open so pointer movement picks an entry
         // instead of turning the camera.
-        _inputController.OpenRadialMenu += () => _inputAxisController.enabled = false;
-        _inputController.RadialMenuCanceled += () => _inputAxisController.enabled = true;
+        _inputController.OpenRadialMenu += DisableLook;
+        _inputController.RadialMenuCanceled += EnableLook;
         // Each change of the settings value overwrites both the default and the current gain, so a
-        // change made while zoomed drops the zoom scaling until the next zoom toggle.
-        inputController.XSensitivity.Subscribe(SetDefaultXSensitivity);
-        inputController.YSensitivity.Subscribe(SetDefaultYSensitivity);
+        // change made while zoomed drops the zoom scaling until the next zoom toggle. All of these
+        // are released when the player is destroyed.
+        inputController.XSensitivity.Subscribe(SetDefaultXSensitivity).RegisterTo(this.GetCancellationTokenOnDestroy());
+        inputController.YSensitivity.Subscribe(SetDefaultYSensitivity).RegisterTo(this.GetCancellationTokenOnDestroy());
     }
+
+    private void DisableLook() => _inputAxisController.enabled = false;
+
+    private void EnableLook() => _inputAxisController.enabled = true;
 
     private void Awake()
     {
@@ -152,6 +160,13 @@ public class PlayerMovement : MonoBehaviour
             _currentSpeed = _defaultSpeed;
             ResetSensitivity();
         }
+    }
+
+    private void OnDestroy()
+    {
+        _returner.ReturnOnSafe -= ReturnOnSafe;
+        _inputController.OpenRadialMenu -= DisableLook;
+        _inputController.RadialMenuCanceled -= EnableLook;
     }
 
     private Vector3 GetForward()

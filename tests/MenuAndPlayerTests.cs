@@ -171,6 +171,20 @@ public class MenuAndPlayerTests
         Assert.Equal(new Vector3(0, 1, 0), PlayerAt);
     }
 
+    [Fact]
+    public void ADestroyedPlayerNoLongerAnswersTheStuckButtonOrTheSensitivity()
+    {
+        Play.Game();
+        var player = Play.Find("Player").transform;
+        var look = Play.Get<CinemachineInputAxisController>("CinCam").Controllers;
+        Play.Run("key W down", "wait 1", "key W up");
+        Object.Destroy(player.gameObject);
+        Play.Run("wait 0.02");
+        var at = player.position;
+        Play.Run("press Escape", "slider Slider 3", "click StuckButton");
+        Assert.Equal((at, 1f), (player.position, look[0].Input.Gain));
+    }
+
     [Theory]
     [InlineData(2.5f, "2.50", 2.5f, 1.5f)]
     [InlineData(0.1f, "0.10", 0.1f, 0.1f)]
