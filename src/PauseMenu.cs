@@ -74,5 +74,6 @@ public class PauseMenu : MonoBehaviour
         _stuckButton.onClick.RemoveListener(OnStuckButtonClicked);
         _continueButton.onClick.RemoveListener(Hide);
         _inputController.PausePressed -= Show;
+        _inputController.BackPressed -= Hide;
     }
 }

@@ -57,6 +57,10 @@ public class Ufo : MonoBehaviour
 
     private void Leave()
     {
+        // A saucer already hidden has nothing to leave, and an inactive object starts no coroutine.
+        if (gameObject.activeInHierarchy == false)
+            return;
+
         _animator.SetTrigger("Leave");
 
         // Leaving waits as long as arriving before the saucer hides itself.
