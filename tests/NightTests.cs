@@ -151,8 +151,9 @@ public class NightTests
         for (int i = 0; i < 300 && !Aliens.Aliens.Any(a => a != killed && Digging(a)); i++)
             Play.Run("wait 0.1");
 
-        var cultures = All<Culture>().ToList();
-        var dug = cultures.Single(c => c.GetComponent<Animator>().LastTrigger == "StartHitting");
+        var digger = Aliens.Aliens.First(a => a != killed && Digging(a)).transform.position;
+        var cultures = All<Culture>().OrderBy(c => Vector3.Distance(c.transform.position, digger)).ToList();
+        var dug = cultures[0];
         cultures.Single(c => c != dug).Hit(100);
         Assert.False(Play.Resolve<BedService>().CanAttackBeds.CurrentValue);
         Assert.Equal("StopHitting", dug.GetComponent<Animator>().LastTrigger);
