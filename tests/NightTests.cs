@@ -148,10 +148,11 @@ public class NightTests
         var killed = Aliens.Aliens.First(Digging);
         var audio = killed.GetComponent<AudioSource>();
         killed.TakeDamage(100, killed.transform.position);
-        for (int i = 0; i < 300 && !Aliens.Aliens.Any(a => a != killed && Digging(a)); i++)
+        bool OtherDigging(AlienBase a) => a != killed && Digging(a);
+        for (int i = 0; i < 300 && !Aliens.Aliens.Any(OtherDigging); i++)
             Play.Run("wait 0.1");
 
-        var digger = Aliens.Aliens.First(a => a != killed && Digging(a)).transform.position;
+        var digger = Aliens.Aliens.First(OtherDigging).transform.position;
         var cultures = All<Culture>().OrderBy(c => Vector3.Distance(c.transform.position, digger)).ToList();
         var dug = cultures[0];
         cultures.Single(c => c != dug).Hit(100);
