@@ -41,10 +41,10 @@ public abstract class AlienBase : MonoBehaviour, IDamageable
     private float _originalAgentSpeed;
 
     [Inject]
-    private void Init(AlienService alienService, AlienBroken.Factory alienFactory)
+    private void Init(AlienService alienService, AlienBroken.Factory brokenFactory)
     {
         _alienService = alienService;
-        _brokenFactory = alienFactory;
+        _brokenFactory = brokenFactory;
     }
 
     /// <summary>

@@ -37,11 +37,11 @@ public class Bed : MonoBehaviour, IInteractable
     private StateMachine<IBedState> _stateMachine;
     private BedService _bedService;
     private CulturesSelection _culturesSelection;
-    private DayCycleService _dayCicleService;
+    private DayCycleService _dayCycleService;
 
     public IBedState CurrentState => _stateMachine.CurrentState;
-    public bool IsInteractable => _stateMachine.CurrentState.IsInteractable && _dayCicleService.IsDay;
-    public bool IsUsable => _stateMachine.CurrentState.IsUsable && _dayCicleService.IsDay;
+    public bool IsInteractable => _stateMachine.CurrentState.IsInteractable && _dayCycleService.IsDay;
+    public bool IsUsable => _stateMachine.CurrentState.IsUsable && _dayCycleService.IsDay;
     public ToolType UseTool => _stateMachine.CurrentState.UseTool;
 
     [Zenject.Inject]
@@ -49,7 +49,7 @@ public class Bed : MonoBehaviour, IInteractable
     {
         _bedService = bedService;
         _culturesSelection = culturesSelection;
-        _dayCicleService = dayCycleService;
+        _dayCycleService = dayCycleService;
     }
 
     private void Awake()

@@ -50,14 +50,14 @@ public class Crosshair : MonoBehaviour
         var sizeDelta = _holder.sizeDelta;
         // Width grows linearly with speed: default 20, multiplier 10, target speed 5 and speed 5
         // give 30. A zero _targetSpeed divides by zero.
-        var w = _defaultWidth + (_resizeMultiplier * _playerMovement.Velocity.magnitude / _targetSpeed);
+        var width = _defaultWidth + (_resizeMultiplier * _playerMovement.Velocity.magnitude / _targetSpeed);
         if (_playerWeapons.IsZooming.CurrentValue)
         {
             // Nothing clamps the result, so a large _aimReduction can push the width below zero.
-            w -= _aimReduction;
+            width -= _aimReduction;
         }
 
-        sizeDelta.x = w;
+        sizeDelta.x = width;
         _holder.sizeDelta = sizeDelta;
     }
 

@@ -35,10 +35,10 @@ public class CulturesHolderView : MonoBehaviour
             return;
         }
 
-        var n = _stringFactory.Create(transform);
+        var stringView = _stringFactory.Create(transform);
         // Added before Initialize so that a later change for the same culture updates this row.
-        _cultures.TryAdd(culture, n);
-        n.Initialize(culture, value);
+        _cultures.TryAdd(culture, stringView);
+        stringView.Initialize(culture, value);
     }
 
     private void DeleteCulture(CultureType culture)

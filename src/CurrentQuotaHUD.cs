@@ -69,7 +69,7 @@ public class CurrentQuotaHUD : MonoBehaviour
         quota.Sub2.Reached -= OnElementReached;
     }
 
-    private void OnCultureUpdated(CultureType type, int c)
+    private void OnCultureUpdated(CultureType type, int count)
     {
         RebuildUI();
     }

@@ -70,11 +70,11 @@ public class NextQuotaStand : MonoBehaviour
 
         foreach (var req in allRequirements)
         {
-            GameObject t = Instantiate(_cultureIconPrefab, _iconsParent);
+            GameObject icon = Instantiate(_cultureIconPrefab, _iconsParent);
 
             // The prefab must hold a TMP_Text and an Image in its children.
-            t.GetComponentInChildren<TMP_Text>().text = req.Value.ToString();
-            t.GetComponentInChildren<Image>().sprite = GetCultureSprite(req.Key);
+            icon.GetComponentInChildren<TMP_Text>().text = req.Value.ToString();
+            icon.GetComponentInChildren<Image>().sprite = GetCultureSprite(req.Key);
         }
     }
 

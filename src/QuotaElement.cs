@@ -37,8 +37,8 @@ public class QuotaElement
         
         // TryAdd keeps the first entry when a culture is listed twice; later checks still compare
         // against the first match.
-        foreach (var key in Expected)
-            _cultures.TryAdd(key.Key, 0);
+        foreach (var pair in Expected)
+            _cultures.TryAdd(pair.Key, 0);
     }
 
     public void ApplyReward(PlayerResources playerIngredients)
@@ -79,8 +79,8 @@ public class QuotaElement
     {
         string data = "{";
 
-        foreach (var key in Expected)
-            data += $"{key.Key}: {key.Value};";
+        foreach (var pair in Expected)
+            data += $"{pair.Key}: {pair.Value};";
 
         data += "}";
 
@@ -92,8 +92,8 @@ public class QuotaElement
     /// </summary>
     private void DetermineReached()
     {
-        foreach (var key in Expected)
-            if (Actual[key.Key] < key.Value)
+        foreach (var pair in Expected)
+            if (Actual[pair.Key] < pair.Value)
                 return;
 
         IsReached = true;

@@ -61,12 +61,12 @@ public class RunToBedFleeingAlienState : IFleeingAlienState
     /// </summary>
     private Vector3 GetRandomApproachPoint()
     {
-        Vector3 diggingDirection = _bed.transform.position;
+        Vector3 bedPosition = _bed.transform.position;
         Vector2 randomCircle = UnityEngine.Random.insideUnitCircle.normalized;
         float radius = 0.3f;  
 
         Vector3 offset = new Vector3(randomCircle.x, 0, randomCircle.y) * radius;
-        Vector3 targetPoint = diggingDirection + offset;
+        Vector3 targetPoint = bedPosition + offset;
 
         if (NavMesh.SamplePosition(targetPoint, out NavMeshHit hit, 3f, NavMesh.AllAreas))
         {
