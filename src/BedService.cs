@@ -19,7 +19,7 @@ public class BedService
     private DayCycleService _dayCycle;
     private int _countPlantedBedsOnStartNight;
 
-    public R3.ReadOnlyReactiveProperty<bool> CanAttackBeds => _canAttackBeds;
+    public ReadOnlyReactiveProperty<bool> CanAttackBeds => _canAttackBeds;
     public List<Bed> Beds => _beds;
 
     public BedService(DayCycleService dayCycleService)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using Zenject;
@@ -62,7 +63,7 @@ public class NextQuotaStand : MonoBehaviour
 
         _headerText.text = "СЛЕДУЮЩАЯ КВОТА ПОТРЕБУЕТ";
 
-        var allRequirements = new System.Collections.Generic.Dictionary<CultureType, int>();
+        var allRequirements = new Dictionary<CultureType, int>();
 
         CollectRequirements(nextQuota.Main, allRequirements);
         CollectRequirements(nextQuota.Sub1, allRequirements);
@@ -79,7 +80,7 @@ public class NextQuotaStand : MonoBehaviour
     }
 
     private void CollectRequirements(QuotaElement element,
-        System.Collections.Generic.Dictionary<CultureType, int> result)
+        Dictionary<CultureType, int> result)
     {
         // Reached elements still count here, unlike the current quota HUD; only null or empty
         // elements are skipped.

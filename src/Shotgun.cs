@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class Shotgun : Weapon
@@ -69,9 +71,9 @@ public class Shotgun : Weapon
         _animatorHand.SetFloat("ReloadPistolSpeed", _reloadTimeOnePistol);
     }
 
-    protected override System.Collections.Generic.List<RaycastHit> RaycastTarget()
+    protected override List<RaycastHit> RaycastTarget()
     {
-        var hits = new System.Collections.Generic.List<RaycastHit>();
+        var hits = new List<RaycastHit>();
         // The spread multiplies together. For example, 10° × 0.7 zoom × 1.6 sprint gives 11.2° as
         // the maximum offset.
         float spread = _spreadAngle * _zoomMultiplier * _sprintMultiplier;
@@ -118,7 +120,7 @@ public class Shotgun : Weapon
         return _pelletDamage * falloff;
     }
 
-    protected override System.Collections.IEnumerator ReloadRoutine()
+    protected override IEnumerator ReloadRoutine()
     {
         yield return new WaitForSeconds(1f);
 

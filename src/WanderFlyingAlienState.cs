@@ -19,7 +19,7 @@ public class WanderFlyingAlienState : IFlyingAlienState
     {
         _navMeshAgent = navMeshAgent;
 
-        int gardenAreaIndex = UnityEngine.AI.NavMesh.GetAreaFromName("Garden");
+        int gardenAreaIndex = NavMesh.GetAreaFromName("Garden");
 
         // If no area named Garden exists, -1 allows all areas.
         _gardenAreaMask = gardenAreaIndex >= 0 ? 1 << gardenAreaIndex : -1;
