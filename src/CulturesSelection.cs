@@ -123,7 +123,7 @@ public class CulturesSelection
                 break;
 
             default:
-                Logger.LogWarning(this, $"Unknown culture type: {cultureType.ToString()}");
+                Logger.LogWarning(this, $"Unknown culture type: {cultureType}");
                 break;
         }
 

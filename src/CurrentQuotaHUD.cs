@@ -146,8 +146,7 @@ public class CurrentQuotaHUD : MonoBehaviour
             }
 
             // A culture with no progress yet counts as 0.
-            int currentElementActual;
-            currentElementActual = element.Actual.TryGetValue(req.Key, out var value)
+            int currentElementActual = element.Actual.TryGetValue(req.Key, out var value)
                 ? value
                 : 0;
 

@@ -61,7 +61,7 @@ public class PlayerTools
     {
         _currentTool = null;
 
-        Logger.Log(this, $"Tool put off");
+        Logger.Log(this, "Tool put off");
         ToolChanged?.Invoke(_currentTool);
     }
 
