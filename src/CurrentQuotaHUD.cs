@@ -111,7 +111,7 @@ public class CurrentQuotaHUD : MonoBehaviour
             // counts toward totals.
             int actual = combinedActual.GetValueOrDefault(culture, 0);
 
-            // Cultures already met are hidden: with Main needing 5 wheat with 2 done and Sub1
+            // Cultures already met are hidden: with Main needing 5 carrots with 2 done and Sub1
             // needing 3 with 3 done, Sub1 is reached and skipped, and the row reads 2/5.
             if (actual < required)
             {

@@ -11,7 +11,7 @@ public class Range
     public int Max => _max;
 
     /// <summary>
-    /// Raises max to min when they are reversed. Nothing in the shown code calls this method.
+    /// Raises max to min when they are reversed. Nothing calls this method.
     /// </summary>
     private void Validate()
     {
