@@ -138,7 +138,6 @@ public class AlienService
         }
 
         float multiplier = Mathf.Pow(1 + helpers, helperExponent);
-        int count = Mathf.RoundToInt(baseCoefficient * beds * multiplier);
-        return count;
+        return Mathf.RoundToInt(baseCoefficient * beds * multiplier);
     }
 }
